@@ -1,0 +1,14 @@
+namespace DeviceUpdater
+{
+    class appContextNagaRefreshNoUI : appContextDeviceNoUI
+    {
+        public appContextNagaRefreshNoUI()
+        {
+            Common.UseVerifyChecksum = true;
+            Common.FailPopUpEnabled = true;
+            Common.KillSysTray = false;
+            Common.SysTrayName = "";
+            startUpdate();
+        }
+    }
+}
