@@ -1,7 +1,7 @@
 namespace DeviceUpdater
 {
     using CustomProgressBar;
-    using DeviceUpdater.DeviceDLL;
+    using global::DeviceUpdater.DeviceDLL;
     using System;
     using System.Diagnostics;
     using System.IO;
@@ -168,10 +168,25 @@ namespace DeviceUpdater
         {
             private string strVID;
             private string strPID;
+            private bool fDevType;
             public VidPid(string strVID, string strPID)
             {
                 this.strVID = strVID;
                 this.strPID = strPID;
+                this.fDevType = false;
+            }
+
+            /// <summary>
+            /// The presence last seen by a device listener; == and Equals ignore it.
+            /// </summary>
+            public bool GetDevType()
+            {
+                return this.fDevType;
+            }
+
+            public void SetDevType(bool fDevType)
+            {
+                this.fDevType = fDevType;
             }
 
             public string GetVID()

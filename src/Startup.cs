@@ -41,9 +41,9 @@ namespace DeviceUpdater
             }
             else if (productName.Contains("OROCHI"))
             {
-                // An OROCHI product runs the Elise flow, and both Mamba branches below run the
-                // same context.
-                Application.Run(new appContextElise());
+                // An OROCHI product runs the Orochi 2013 flow, and both Mamba branches below run
+                // the same context.
+                Application.Run(new appContextOrochi2013());
             }
             else if(productName.Contains("TRON MOUSE"))
             {
@@ -75,7 +75,7 @@ namespace DeviceUpdater
             }
             else if (productName.Contains("ABYSSUS"))
             {
-                Application.Run(new appContextAbyssus());
+                Application.Run(new appContextAbyssus2014());
             }
             else if (productName.Contains("IMPERATOR"))
             {

@@ -1,6 +1,6 @@
 namespace DeviceUpdater
 {
-    using DeviceUpdater.Properties;
+    using global::DeviceUpdater.Properties;
 
     internal class appContextBlackWidowUltimate : appContextDevice
     {
@@ -9,7 +9,7 @@ namespace DeviceUpdater
             // These static flags are global, so they stay in effect for the whole process.
             Common.UseVerifyChecksum = true;
             Common.FailPopUpEnabled = true;
-            base.PRODUCT_IMAGE = Resources.blackwidow;
+            base.PRODUCT_IMAGE = Properties.Resources.blackwidow;
             base.FIRMWARE_VERSION = 1.08f;
             base.FIRMWARE_VERSION_OLD = 1.07f;
             base.InitializeUI();

@@ -1,8 +1,8 @@
 namespace DeviceUpdater
 {
-    using DeviceUpdater.Bootloader;
-    using DeviceUpdater.DeviceDLL;
-    using DeviceUpdater.Properties;
+    using global::DeviceUpdater.Bootloader;
+    using global::DeviceUpdater.DeviceDLL;
+    using global::DeviceUpdater.Properties;
     using System;
     using System.Linq;
     using System.Threading;
@@ -35,7 +35,7 @@ namespace DeviceUpdater
             Common.KillSysTray = true;
             Common.SysTrayName = "IxtelinMambaSysTray.exe";
             CLocalization.RegistryPath += "(2012)Bundle";
-            base.PRODUCT_IMAGE = Resources.Mamba2012;
+            base.PRODUCT_IMAGE = Properties.Resources.Mamba2012;
             this.InitializeUI();
         }
 
@@ -98,7 +98,7 @@ namespace DeviceUpdater
             appContextDevice.SetDeviceDongleAndFirmwareInfo(dongleVID, donglePID, dongleBLVID, dongleBLPID, dongleMI, "", "", 0f, this.fProtocolVer);
             base.bootloader = new BL_WinUSB(ref this.dongleStateHandler, ref this.dongleDevice);
             this.dongleUpdater = new DeviceUpdater(ref this.dongleStateHandler, ref this.dongleDevice, ref base.bootloader);
-            base.deviceForms.Add(new frmDeviceUpdaterStep1(dongleProductName, Resources.Mamba2012_dock));
+            base.deviceForms.Add(new frmDeviceUpdaterStep1(dongleProductName, Properties.Resources.Mamba2012_dock));
             base.deviceForms.Add(new frmDeviceUpdaterMain(ref this.dongleUpdater, ref this.dongleStateHandler, ref this.dongleDeviceListener, dongleProductName));
             base.deviceForms.Add(new frmDeviceUpdaterFinish(productName));
             Common.updateInfo = null;

@@ -1,8 +1,8 @@
 namespace DeviceUpdater
 {
-    using DeviceUpdater.Bootloader;
-    using DeviceUpdater.DeviceDLL;
-    using DeviceUpdater.Properties;
+    using global::DeviceUpdater.Bootloader;
+    using global::DeviceUpdater.DeviceDLL;
+    using global::DeviceUpdater.Properties;
     using System;
     using System.Linq;
     using System.Runtime.CompilerServices;
@@ -16,7 +16,7 @@ namespace DeviceUpdater
         /// </summary>
         public appContextMegalodon()
         {
-            base.PRODUCT_IMAGE = Resources.Megalodon_fwupdater;
+            base.PRODUCT_IMAGE = Properties.Resources.Megalodon_fwupdater;
             base.FIRMWARE_VERSION = 2.12f;
             this.InitializeUI();
         }

@@ -7,10 +7,11 @@ namespace DeviceUpdater
             Common.FailPopUpEnabled = true;
             Common.UseVerifyChecksum = false;
 
-            FIRMWARE_VERSION_OLD = "1.1.2";
-            FIRMWARE_VERSION = "1.2.0";
+            FIRMWARE_VERSION_OLD = 1.01f;
+            FIRMWARE_VERSION = 1.02f;
 
-            // Both version strings have to be set before InitializeUI reads them.
+            // Versions are major + minor / 100, the value CheckVersion reads from a device
+            // version such as "01.02.00"; both have to be set before InitializeUI reads them.
             InitializeUI();
         }
     }

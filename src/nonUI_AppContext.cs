@@ -701,19 +701,6 @@ namespace DeviceUpdater
         }
     }
 
-    class appContextAbyssus2014 : appContextDevice
-    {
-        public appContextAbyssus2014()
-        {
-            Common.FailPopUpEnabled = true;
-            Common.UseVerifyChecksum = false;
-            PRODUCT_IMAGE = Properties.Resources.Abyssus;
-            FIRMWARE_VERSION_OLD = "1.0.0";
-            FIRMWARE_VERSION = "1.1.3";
-            InitializeUI();
-        }
-    }
-
     class appContextDeathAdderChromaNoUI : appContextDeviceNoUI
     {
         public appContextDeathAdderChromaNoUI()

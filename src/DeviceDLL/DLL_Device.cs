@@ -39,7 +39,12 @@ namespace DeviceUpdater.DeviceDLL
     	    /// <summary>
     	    /// An invalid device
     	    /// </summary>
-            Invalid = 0x05
+            Invalid = 0x05,
+
+            /// <summary>
+            /// A device of no particular type
+            /// </summary>
+            Default = 0x06
         };
 
         [DllImport("DeviceDll.dll", CallingConvention = CallingConvention.Cdecl)]

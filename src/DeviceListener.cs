@@ -1,0 +1,72 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
+
+namespace DeviceUpdater
+{
+    /// <summary>
+    /// Watches the listed VID/PIDs from the window's messages: on WM_DEVICECHANGE it asks the
+    /// device library which of them are present and raises an event for each that changed.
+    /// </summary>
+    class DeviceListener
+    {
+        private const int WM_DEVICECHANGE = 0x0219;
+
+        public event EventHandler<DeviceListenerEvent> RaiseDeviceEvent;
+
+        private List<Common.VidPid> deviceList = new List<Common.VidPid>();
+        private bool fStarted = false;
+
+        public void AddDevice(Common.VidPid vidPid)
+        {
+            deviceList.Add(vidPid);
+        }
+
+        public void RemoveAll()
+        {
+            deviceList.Clear();
+        }
+
+        /// <summary>
+        /// Records which listed devices are present now, so only later changes raise events.
+        /// </summary>
+        public void Start(IntPtr hWnd)
+        {
+            for (int i = 0; i < deviceList.Count; i++)
+            {
+                Common.VidPid vidPid = deviceList[i];
+                vidPid.SetDevType(DeviceDetectThread.DevExist(vidPid.GetVID(), vidPid.GetPID()));
+                deviceList[i] = vidPid;
+            }
+            fStarted = true;
+        }
+
+        public void Stop(IntPtr hWnd)
+        {
+            fStarted = false;
+        }
+
+        public void Process(ref Message m)
+        {
+            if (!fStarted || m.Msg != WM_DEVICECHANGE)
+                return;
+
+            // The list is updated before each event, because a handler may run a whole update
+            // that pumps messages and comes back here.
+            for (int i = 0; i < deviceList.Count; i++)
+            {
+                Common.VidPid vidPid = deviceList[i];
+                bool fPresent = DeviceDetectThread.DevExist(vidPid.GetVID(), vidPid.GetPID());
+                if (fPresent != vidPid.GetDevType())
+                {
+                    vidPid.SetDevType(fPresent);
+                    deviceList[i] = vidPid;
+
+                    EventHandler<DeviceListenerEvent> handler = RaiseDeviceEvent;
+                    if (handler != null)
+                        handler(this, new DeviceListenerEvent(vidPid, fPresent));
+                }
+            }
+        }
+    }
+}
