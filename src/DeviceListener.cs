@@ -51,8 +51,9 @@ namespace DeviceUpdater
             if (!fStarted || m.Msg != WM_DEVICECHANGE)
                 return;
 
-            // The list is updated before each event, because a handler may run a whole update
-            // that pumps messages and comes back here.
+            // Presence is read for every device when the message comes, before any handler runs:
+            // a handler may run a whole update, which changes the devices and pumps messages.
+            List<DeviceListenerEvent> changes = new List<DeviceListenerEvent>();
             for (int i = 0; i < deviceList.Count; i++)
             {
                 Common.VidPid vidPid = deviceList[i];
@@ -61,11 +62,15 @@ namespace DeviceUpdater
                 {
                     vidPid.SetDevType(fPresent);
                     deviceList[i] = vidPid;
-
-                    EventHandler<DeviceListenerEvent> handler = RaiseDeviceEvent;
-                    if (handler != null)
-                        handler(this, new DeviceListenerEvent(vidPid, fPresent));
+                    changes.Add(new DeviceListenerEvent(vidPid, fPresent));
                 }
+            }
+
+            foreach (DeviceListenerEvent change in changes)
+            {
+                EventHandler<DeviceListenerEvent> handler = RaiseDeviceEvent;
+                if (handler != null)
+                    handler(this, change);
             }
         }
     }

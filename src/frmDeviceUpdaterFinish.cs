@@ -262,8 +262,9 @@ namespace DeviceUpdater
 
         private void frmDeviceUpdaterFinish_FormClosing(object sender, FormClosingEventArgs e)
         {
-            // Closing any other way while IsExiting is set counts as cancelling.
-            if (Common.IsExiting)
+            // Closing any other way while IsExiting is set counts as cancelling; a close by
+            // Application.Exit is that exit already.
+            if (Common.IsExiting && e.CloseReason != CloseReason.ApplicationExitCall)
             {
                 ButtonClose_Click(sender, e);
             }

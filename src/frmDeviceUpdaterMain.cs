@@ -825,7 +825,9 @@ namespace DeviceUpdater
         private void frmDeviceUpdaterMain_FormClosing(object sender, FormClosingEventArgs e)
         {
             {
-                if (Common.updateInfo.IsUpdateFinished() == false)
+                // A close by Application.Exit is already the exit (Mono's Exit, unlike .NET's, would
+                // run again from ButtonClose_Click without end).
+                if (Common.updateInfo.IsUpdateFinished() == false && e.CloseReason != CloseReason.ApplicationExitCall)
                 {
                     // This runs only when the update is unfinished. Without a bundle every close
                     // routes through ButtonClose_Click, which calls Application.Exit. In a bundle

@@ -510,8 +510,9 @@ namespace DeviceUpdater
         private void frmDeviceUpdaterStep1_FormClosing(object sender, FormClosingEventArgs e)
         {
             // Closing any other way, such as Alt+F4, counts as cancelling while IsExiting is set
-            // and ends the application.
-            if (Common.IsExiting)
+            // and ends the application. A close by Application.Exit is that ending already (Mono's
+            // Exit, unlike .NET's, would run again from here without end).
+            if (Common.IsExiting && e.CloseReason != CloseReason.ApplicationExitCall)
             {
                 ButtonClose_Click(sender, e);
             }

@@ -307,8 +307,9 @@ namespace DeviceUpdater
         private void frmDeviceUpdaterStep1_FormClosing(object sender, FormClosingEventArgs e)
         {
             // Any close while IsExiting is set, such as one from the system, takes the cancel
-            // path: the tray icon is restored and the application exits.
-            if (Common.IsExiting == true)
+            // path: the tray icon is restored and the application exits. A close by Application.Exit
+            // is that exit already (Mono's Exit, unlike .NET's, would run again from here).
+            if (Common.IsExiting == true && e.CloseReason != CloseReason.ApplicationExitCall)
             {
                 ButtonClose_Click(sender, e);
             }

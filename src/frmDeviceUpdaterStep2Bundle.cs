@@ -216,8 +216,9 @@ namespace DeviceUpdater
 
         private void frmDeviceUpdaterStep2Bundle_FormClosing(object sender, FormClosingEventArgs e)
         {
-            // Any close while IsExiting is set takes the cancel path.
-            if (Common.IsExiting == true)
+            // Any close while IsExiting is set takes the cancel path; a close by Application.Exit
+            // is that exit already.
+            if (Common.IsExiting == true && e.CloseReason != CloseReason.ApplicationExitCall)
             {
                 ButtonClose_Click(sender, e);
             }
