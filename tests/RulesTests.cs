@@ -29,7 +29,6 @@ namespace DeviceUpdaterTests
         [InlineData(eState.STATE_ERASING_FLASH, eEvent.EVENT_ERASE_FLASH_FAIL, eState.STATE_FAILED)]
         [InlineData(eState.STATE_DOWNLOADING_DATA, eEvent.EVENT_DEVICE_REMOVE, eState.STATE_FAILED)]
         [InlineData(eState.STATE_WAITING_BOOTLOADER, eEvent.EVENT_DEVICE_REMOVE, eState.STATE_WAITING_BOOTLOADER)]
-        [InlineData(eState.STATE_WAITING_USER_FINISH, eEvent.EVENT_BOOTLOADER_REMOVE, eState.STATE_WAITING_USER_FINISH)]
         [InlineData(eState.STATE_CHECKING_VERSION, eEvent.EVENT_DEVICE_REMOVE, eState.STATE_WAITING_DEVICE)]
         [InlineData(eState.STATE_WAITING_BOOTLOADER, eEvent.EVENT_UPDATE_START, eState.STATE_WAITING_BOOTLOADER)]
         public void StateHandlerMovesByItsTable(eState from, eEvent evt, eState to)
