@@ -37,6 +37,7 @@ namespace DeviceUpdater
             System.Threading.Thread.CurrentThread.CurrentUICulture = CLocalization.getInstance().getCulture();
 
             Common.updateInfo.SetUpdateFirmwareVersion(this.FIRMWARE_VERSION);
+            Common.updateInfo.SetOldFirmwareVersion(this.FIRMWARE_VERSION_OLD);
             Theme myTheme = SetTheme();
 
             deviceForms.Add(new frmDeviceUpdaterStep1(myTheme));

@@ -133,16 +133,17 @@ namespace DeviceUpdater
                 // another product name onto the key; call this method once per instance.
                 registryKey_32 = registryKey_32 + productName + RegistryPath;
                 Logger.getInstance().writeLog("Win32: " + registryKey_32, 1);
-                // OpenSubKey returns null when the key is absent, and the GetValueNames call below
-                // then throws, which lands in the catch and selects English.
+                // OpenSubKey returns null when the key is absent; if the Wow6432Node key is absent
+                // too, its GetValueNames call throws, which lands in the catch and selects English.
                 rk = Registry.LocalMachine.OpenSubKey(registryKey_32);
-                string[] values = rk.GetValueNames();
-                // A key that exists but holds no values sends the lookup to the Wow6432Node path
-                // used by 32-bit software on 64-bit Windows.
+                string[] values = rk == null ? new string[0] : rk.GetValueNames();
+                // An absent key, or one that holds no values, sends the lookup to the Wow6432Node
+                // path used by 32-bit software on 64-bit Windows.
                 if (values.Length == 0)
                 {
                     registryKey_64 = registryKey_64 + productName + RegistryPath;
                     Logger.getInstance().writeLog("Win64: " + registryKey_64, 1);
+                    rk?.Close();
                     rk = Registry.LocalMachine.OpenSubKey(registryKey_64);
                     values = rk.GetValueNames();
                 }
@@ -156,6 +157,7 @@ namespace DeviceUpdater
                         break;
                     }
                 }
+                rk.Close();
             }
             catch (Exception ex)
             {

@@ -79,7 +79,7 @@ namespace DeviceUpdater
                     // Keeps the first 5 characters after trimming dots from both ends, so
                     // "1.08.00" gives "1.08." and then 1.08. A string shorter than 5 throws, the
                     // error is logged, and the previous value is kept.
-                    fCurrDevFirmwareVersion = Convert.ToSingle(Convert.ToDouble(device.GetExtendedVersion().Trim(new char[] { '.' }).Substring(0, 5)));
+                    fCurrDevFirmwareVersion = Convert.ToSingle(Convert.ToDouble(device.GetExtendedVersion().Trim(new char[] { '.' }).Substring(0, 5), System.Globalization.CultureInfo.InvariantCulture));
                 }
                 catch (Exception ce)
                 {

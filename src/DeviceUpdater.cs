@@ -230,7 +230,7 @@ namespace DeviceUpdater
                         // Uses the first five characters after trimming any outer dots, e.g.
                         // "1.030" gives 1.03f. A shorter string makes Substring throw, and the
                         // previous reading is kept.
-                        currentVersion = Convert.ToSingle(Convert.ToDouble(device.GetExtendedVersion().Trim(new char[] { '.' }).Substring(0, 5)));
+                        currentVersion = Convert.ToSingle(Convert.ToDouble(device.GetExtendedVersion().Trim(new char[] { '.' }).Substring(0, 5), System.Globalization.CultureInfo.InvariantCulture));
                     }
                     catch (Exception ex)
                     {
@@ -352,6 +352,8 @@ namespace DeviceUpdater
                             return;
                         }
                     }
+                    // An older firmware, or Yes to the question: the update starts in bootloader mode.
+                    EnterBootloader();
                 }
                 else
                 {

@@ -19,7 +19,7 @@ namespace DeviceUpdater
 
     class PipeClient
     {
-        private string PipeName = "";
+        private volatile string PipeName = "";
         private progressdata SendStr;
         private int TimeOut;
         private Thread thread;
@@ -58,8 +58,8 @@ namespace DeviceUpdater
                                 //Creat Pipe
                                 NamedPipeClientStream pipeclient = new NamedPipeClientStream(".", PipeName, PipeDirection.Out, PipeOptions.Asynchronous);
                                 // Connect throws TimeoutException if the server does not connect
-                                // within TimeOut milliseconds; the mutex is released in that case
-                                // as well.
+                                // within TimeOut milliseconds, and IOException if the pipe is busy
+                                // or broken; the mutex is released in those cases as well.
                                 pipeclient.Connect(TimeOut);
 
                                 if (pipeclient.IsConnected)
@@ -68,7 +68,7 @@ namespace DeviceUpdater
                                 }
                                 m.ReleaseMutex();
                             }
-                            catch (TimeoutException)
+                            catch (Exception ex) when (ex is TimeoutException || ex is System.IO.IOException)
                             {
                                 m.ReleaseMutex();
                             }
@@ -89,14 +89,15 @@ namespace DeviceUpdater
         }
 
         /// <summary>
-        /// This callback finishes the write and closes the pipe; any error is ignored.
+        /// This callback finishes the write and closes the pipe; an error is ignored, and the pipe
+        /// is closed then too.
         /// </summary>
         private void AsyncSend(IAsyncResult iar)
         {
+            // Get the pipe
+            NamedPipeClientStream pipeStream = (NamedPipeClientStream)iar.AsyncState;
             try
             {
-                // Get the pipe
-                NamedPipeClientStream pipeStream = (NamedPipeClientStream)iar.AsyncState;
                 // End the write
                 pipeStream.EndWrite(iar);
                 pipeStream.Flush();
@@ -105,6 +106,7 @@ namespace DeviceUpdater
             }
             catch (Exception)
             {
+                pipeStream.Dispose();
             }
         }
 

@@ -113,12 +113,14 @@ namespace DeviceUpdater
             // bitmap with near-white pixels left out.
             Graphics formGraphics = Graphics.FromHwnd(this.Handle);
             Size newSize = BitmapToRegion.GetNewSize((int)formGraphics.DpiX);
+            formGraphics.Dispose();
             Bitmap newBackground = new Bitmap(this.BackgroundImage, newSize);
 
             this.FormBorderStyle = FormBorderStyle.None;
             this.Width = newBackground.Width;
             this.Height = newBackground.Height;
             this.Region = BitmapToRegion.getRegionFast(newBackground, System.Drawing.Color.White, 100);
+            newBackground.Dispose();
 
             if (LastInstruction.Equals(String.Empty) == false)
             {
@@ -145,6 +147,7 @@ namespace DeviceUpdater
             ChangeTheme(theme);
 
             Size newSize = BitmapToRegion.GetNewSize((int)formGraphics.DpiX);
+            formGraphics.Dispose();
             Bitmap newBackground = new Bitmap(this.BackgroundImage, newSize);
 
             this.FormBorderStyle = FormBorderStyle.None;
@@ -154,6 +157,7 @@ namespace DeviceUpdater
             {
                 this.Region = BitmapToRegion.getRegionFast(newBackground, System.Drawing.Color.White, 100);
             }
+            newBackground.Dispose();
 
             if (LastInstruction.Equals(String.Empty) == false)
             {
@@ -220,6 +224,8 @@ namespace DeviceUpdater
             linePen.Width = 3;
             Graphics formGraphics = Graphics.FromHwnd(this.Handle);
             formGraphics.DrawRectangle(linePen, 0, 0, this.Width - 1, this.Height - 1);
+            formGraphics.Dispose();
+            linePen.Dispose();
         }
 
         /// <summary>

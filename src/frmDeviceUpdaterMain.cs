@@ -43,6 +43,7 @@ namespace DeviceUpdater
             int screenWidth = Screen.PrimaryScreen.Bounds.Width;
             int screenHeight = Screen.PrimaryScreen.Bounds.Height;
             Size myResizedSize = BitmapToRegion.GetNewSize((int)graph.DpiX);
+            graph.Dispose();
 
             Bitmap myNewBitmap = new Bitmap(BackgroundImage, myResizedSize);
 
@@ -53,6 +54,7 @@ namespace DeviceUpdater
             // Pixels close to white, within a tolerance of 100, are cut out of the window region,
             // which gives the borderless form the outline of its background bitmap.
             Region = BitmapToRegion.getRegionFast(myNewBitmap, Color.White, 100);
+            myNewBitmap.Dispose();
 
             this.labelHeader.Text = productName + labelHeader.Text;
             this.Text = labelHeader.Text;
@@ -80,6 +82,7 @@ namespace DeviceUpdater
             int screenWidth = Screen.PrimaryScreen.Bounds.Width;
             int screenHeight = Screen.PrimaryScreen.Bounds.Height;
             Size myResizedSize = BitmapToRegion.GetNewSize((int)graph.DpiX);
+            graph.Dispose();
 
             Bitmap myNewBitmap = new Bitmap(BackgroundImage, myResizedSize);
 
@@ -90,6 +93,7 @@ namespace DeviceUpdater
             // A theme can keep its rectangular shape; the region is trimmed only when the theme
             // asks for it.
             if (theme.TrimBorders) Region = BitmapToRegion.getRegionFast(myNewBitmap, Color.White, 100);
+            myNewBitmap.Dispose();
             this.labelHeader.Text = Common.updateInfo.GetProductName().ToUpper() + this.labelHeader.Text.ToUpper();
             this.Text = labelHeader.Text;
         }
@@ -410,6 +414,8 @@ namespace DeviceUpdater
 
             pen.Width = 3.0F;
             graphics.DrawRectangle(pen, 0, 0, Width - 1, this.Height - 1);
+            graphics.Dispose();
+            pen.Dispose();
         }
 
         protected void OnDeviceStarted()
@@ -654,13 +660,17 @@ namespace DeviceUpdater
                         }
                         labelCurrentVersion.Visible = true;
                         labelNewVersion.Visible = true;
-                        // The captured label text is the prefix and this appends to it, so each
-                        // visit to STATE_WAITING_BOOTLOADER adds another version number after the
-                        // previous one. When the device is in manual bootloader mode both values
-                        // stay 0.0 and show as "0.00". The format keeps two decimals, so 1.5f
-                        // shows as "1.50".
-                        labelCurrentVersion.Text = labelCurrentVersion.Text + string.Format("{0:0.00}", deviceFW);
-                        labelNewVersion.Text = labelNewVersion.Text + string.Format("{0:0.00}", firmwareFW);
+                        // The label text of the first visit is kept in Tag as the prefix, so a
+                        // later visit to STATE_WAITING_BOOTLOADER replaces the version number.
+                        // When the device is in manual bootloader mode both values stay 0.0 and
+                        // show as "0.00". The format keeps two decimals, so 1.5f shows as "1.50".
+                        if (labelCurrentVersion.Tag == null)
+                        {
+                            labelCurrentVersion.Tag = labelCurrentVersion.Text;
+                            labelNewVersion.Tag = labelNewVersion.Text;
+                        }
+                        labelCurrentVersion.Text = labelCurrentVersion.Tag + string.Format("{0:0.00}", deviceFW);
+                        labelNewVersion.Text = labelNewVersion.Tag + string.Format("{0:0.00}", firmwareFW);
                     }
                     break;
                 case eState.STATE_ERASING_FLASH:

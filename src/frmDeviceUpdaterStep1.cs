@@ -189,6 +189,7 @@ namespace DeviceUpdater
             // The background is rescaled for the screen DPI, and the form takes that bitmap's size
             // so the shaped region below lines up with the pixels.
             Size newSize = BitmapToRegion.GetNewSize((int)formGraphics.DpiX);
+            formGraphics.Dispose();
             Bitmap newBackground = new Bitmap(this.BackgroundImage, newSize);
 
             Rectangle workingRectangle = Screen.PrimaryScreen.Bounds;
@@ -201,6 +202,7 @@ namespace DeviceUpdater
             // Cuts the window to the shape of the background by leaving out near-white pixels,
             // using 100 as the tolerance, so the borderless form is not rectangular.
             this.Region = CustomShapedFormRegion.BitmapToRegion.getRegionFast(newBackground, System.Drawing.Color.White, 100);
+            newBackground.Dispose();
             // A custom instruction may wrap, so the label is made twice as tall and moved up 20
             // pixels to keep its bottom edge near where it was.
             if (Instruction.Equals(String.Empty) == false)
@@ -236,6 +238,7 @@ namespace DeviceUpdater
             ChangeTheme(theme);
 
             Size newSize = BitmapToRegion.GetNewSize((int)formGraphics.DpiX);
+            formGraphics.Dispose();
             Bitmap newBackground = new Bitmap(this.BackgroundImage, newSize);
 
             Rectangle workingRectangle = Screen.PrimaryScreen.Bounds;
@@ -251,6 +254,7 @@ namespace DeviceUpdater
             {
                 this.Region = CustomShapedFormRegion.BitmapToRegion.getRegionFast(newBackground, System.Drawing.Color.White, 100);
             }
+            newBackground.Dispose();
 
             this.labelHeader.Text = productName.ToUpper() + this.labelHeader.Text.ToUpper();
             this.label2_front.Text = this.label2_front.Text + productName + this.label2_end.Text;
@@ -349,6 +353,8 @@ namespace DeviceUpdater
             // The rectangle is inset by one pixel so the right and bottom lines stay inside the
             // client area.
             formGraphics.DrawRectangle(linePen, 0, 0, this.Width - 1, this.Height - 1);
+            formGraphics.Dispose();
+            linePen.Dispose();
         }
 
         /// <summary>

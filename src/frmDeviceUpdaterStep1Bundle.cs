@@ -27,6 +27,7 @@ namespace DeviceUpdater
             Graphics g = Graphics.FromHwnd(Handle);
 
             Size newSize = CustomShapedFormRegion.BitmapToRegion.GetNewSize((int)g.DpiX);
+            g.Dispose();
             Bitmap newBackground = new Bitmap(BackgroundImage, newSize);
 
             FormBorderStyle = FormBorderStyle.None;
@@ -35,6 +36,7 @@ namespace DeviceUpdater
             // The region is taken from the resized bitmap, so the clipped shape matches the window
             // size set just above.
             Region = BitmapToRegion.getRegionFast(newBackground, Color.White, 100);
+            newBackground.Dispose();
 
             // A longer custom instruction gets a label of double height, moved up 20 px. For
             // example, height 30 at Y 100 becomes height 60 at Y 80.
@@ -69,6 +71,7 @@ namespace DeviceUpdater
             ChangeTheme(theme);
 
             Size newSize = CustomShapedFormRegion.BitmapToRegion.GetNewSize((int)g.DpiX);
+            g.Dispose();
             Bitmap newBackground = new Bitmap(BackgroundImage, newSize);
 
             FormBorderStyle = FormBorderStyle.None;
@@ -80,6 +83,7 @@ namespace DeviceUpdater
             {
                 Region = BitmapToRegion.getRegionFast(newBackground, Color.White, 100);
             }
+            newBackground.Dispose();
             labelHeader.Text = productName + labelHeader.Text;
             Text = labelHeader.Text;
         }
@@ -158,6 +162,8 @@ namespace DeviceUpdater
             // Width - 1 and Height - 1 keep the right and bottom lines inside the window.
             Graphics g = Graphics.FromHwnd(Handle);
             g.DrawRectangle(pen, 0, 0, this.Width - 1, this.Height - 1);
+            g.Dispose();
+            pen.Dispose();
         }
 
         #region dragging

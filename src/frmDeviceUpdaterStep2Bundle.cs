@@ -141,12 +141,14 @@ namespace DeviceUpdater
             // taken from the resized bitmap so the shape matches the window.
             Graphics g = Graphics.FromHwnd(Handle);
             Size newSize = BitmapToRegion.GetNewSize((int)g.DpiX);
+            g.Dispose();
             Bitmap newBackground = new Bitmap(BackgroundImage, newSize);
 
             FormBorderStyle = FormBorderStyle.None;
             Width = newBackground.Width;
             Height = newBackground.Height;
             Region = BitmapToRegion.getRegionFast(newBackground, Color.White, 100);
+            newBackground.Dispose();
 
             panel1.BackgroundImage = productImage;
             labelHeader.Text = productName + labelHeader.Text;
@@ -164,6 +166,8 @@ namespace DeviceUpdater
             // Width - 1 and Height - 1 keep the right and bottom lines inside the window.
             Graphics g = Graphics.FromHwnd(Handle);
             g.DrawRectangle(pen, 0, 0, this.Width - 1, this.Height - 1);
+            g.Dispose();
+            pen.Dispose();
         }
 
         #region dragging

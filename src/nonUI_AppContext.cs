@@ -130,12 +130,13 @@ namespace DeviceUpdater
 
 
             // The product-name string is searched for the chosen PID. In the multi-PID case, a
-            // missing PID stops initialisation here with a message. That return leaves
-            // Common.updateInfo, the DLL setup and the bootloader/updater objects unset.
+            // missing PID stops initialisation here with a message, and the process ends with
+            // result 6 (the update never started).
             n1 = strProducts.IndexOf(strPID);
             if (n1 == -1 && strdevpidarray.Length > 1)
             {
                 MessageBox.Show("Product Name information wrong!");
+                ExitApp(6);
                 return;
             }
             else if (n1 == -1 && strdevpidarray.Length == 1)
@@ -261,6 +262,7 @@ namespace DeviceUpdater
             if (n1 == -1 && strdevpidarray.Length > 1)
             {
                 MessageBox.Show("Product Name information wrong!");
+                ExitApp(6);
                 return;
             }
             else if (n1 == -1 && strdevpidarray.Length == 1)
@@ -449,9 +451,9 @@ namespace DeviceUpdater
             if (devicedetect != null)
             {
                 devicedetect.RemoveAll();
-                deviceUpdater.UnsubscribeEvents(ref devicedetect);
-                // deviceUpdater is cleared before the detect thread stops. A second ExitApp call
-                // would then fail at the UnsubscribeEvents line.
+                deviceUpdater?.UnsubscribeEvents(ref devicedetect);
+                // deviceUpdater is cleared before the detect thread stops. It is null already
+                // when InitializeDevice stopped early or ExitApp runs a second time.
                 deviceUpdater = null;
                 devicedetect.Stop(retcode);
             }

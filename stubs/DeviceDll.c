@@ -5,7 +5,8 @@
  *
  * It simulates one device from environment variables named PREFIX + NAME (PREFIX is IXT_DEV_
  * by default): PRODUCT, VID, PID, BLVID, BLPID, TYPE, MI, VERSION, VERSION_AFTER, FIRMWARE,
- * MODE (normal | bootloader | absent) and FAULT (erase | write | verify). They are read on the
+ * MODE (normal | bootloader | absent) and FAULT (erase | write | verify | busy: the first write
+ * request is refused once | checksum: the checksum cannot be read back). They are read on the
  * first call of any export and again, resetting the device, on SetDeviceAndFirmwareInfo.
  *
  * The device has a mode (normal -> EnterDeviceBootloader -> bootloader -> command 0x84 ->
@@ -42,7 +43,7 @@
 #define CMD_STATUS 0x8F
 
 enum mode { MODE_NORMAL, MODE_BOOTLOADER, MODE_ABSENT };
-enum fault { FAULT_NONE, FAULT_ERASE, FAULT_WRITE, FAULT_VERIFY };
+enum fault { FAULT_NONE, FAULT_ERASE, FAULT_WRITE, FAULT_VERIFY, FAULT_BUSY, FAULT_CHECKSUM };
 
 /* What the device says about itself (from the environment). */
 static char product[128], vid[16], pid[16], blvid[16], blpid[16], type_number[16], mi[32];
@@ -55,6 +56,7 @@ static enum mode mode;
 static char version[32];                /* the version the running firmware reports */
 static unsigned char flash[FLASH_SIZE];
 static int bad_cell = -1;               /* FAULT=verify: address stored inverted, -1 = not yet */
+static int refused;                     /* FAULT=busy: a write request was refused already */
 static unsigned char last_status = STATUS_OK;
 static long difference = -1;            /* last 0x83 result, -1 = none yet */
 static char last_error[256];
@@ -197,12 +199,15 @@ static void load_device(void)
     read_env(text, sizeof text, "FAULT", "");
     fault = !strcasecmp(text, "erase") ? FAULT_ERASE
           : !strcasecmp(text, "write") ? FAULT_WRITE
-          : !strcasecmp(text, "verify") ? FAULT_VERIFY : FAULT_NONE;
+          : !strcasecmp(text, "verify") ? FAULT_VERIFY
+          : !strcasecmp(text, "busy") ? FAULT_BUSY
+          : !strcasecmp(text, "checksum") ? FAULT_CHECKSUM : FAULT_NONE;
 
     snprintf(version, sizeof version, "%s", version_before);
     memset(flash, 0x00, sizeof flash);  /* the old firmware: anything but the new image */
     memset(serial, 0, sizeof serial);
     bad_cell = -1;
+    refused = 0;
     last_status = STATUS_OK;
     difference = -1;
     last_error[0] = '\0';
@@ -487,7 +492,11 @@ EXPORT int ControlOut(unsigned char command, uint16_t value, uint32_t index, uin
 
     enter();
     ok = (mode == MODE_BOOTLOADER);
-    if (ok) {
+    if (ok && fault == FAULT_BUSY && command == CMD_WRITE && !refused) {
+        ok = 0;
+        refused = 1;
+        set_error("ControlOut 0x%02X: device busy (simulated fault)", command);
+    } else if (ok) {
         last_status = run_command(command, value, index, length, buffer);
     } else {
         last_status = STATUS_FAIL;
@@ -509,6 +518,8 @@ EXPORT int ControlIn(unsigned char command, uint16_t value, uint32_t index, uint
     } else if (command == CMD_STATUS && length >= 1) {
         buffer[0] = last_status;
         ok = 1;
+    } else if (command == CMD_CHECKSUM && fault == FAULT_CHECKSUM) {
+        set_error("ControlIn 0x%02X: no answer (simulated fault)", command);
     } else if (command == CMD_CHECKSUM && length >= 2 && difference >= 0) {
         long reported = difference > 0xFFFF ? 0xFFFF : difference;
         buffer[0] = (unsigned char)(reported >> 8);

@@ -8,8 +8,7 @@
  *   IXT_ENA_FAULT    erase | write | verify (default none)
  * In update mode the updater connects, erases (SendInitFWCommand), writes the firmware in
  * chunks that the headset stores, commits it (UpdateFirmware) and reads back how many bytes the
- * headset holds (ReadFirmware). It only exports what the updater calls; strings handed to the
- * caller are malloc'd, because Mono frees them with free().
+ * headset holds (ReadFirmware). It only exports what the updater calls.
  */
 #define _GNU_SOURCE
 #include <pthread.h>
@@ -257,12 +256,8 @@ EXPORT int ReadFirmware(uint64_t *count)
     return ok;
 }
 
-EXPORT char *GetLastErrorMessage(void)
+/* The headset keeps the message; the caller copies it and frees nothing. */
+EXPORT const char *GetLastErrorMessage(void)
 {
-    char *message;
-
-    enter();
-    message = strdup(last_error);
-    leave();
-    return message;
+    return last_error;
 }

@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
+using System.Threading;
 using DeviceUpdater;
 using DeviceUpdater.Bootloader;
 using DeviceUpdater.DeviceDLL;
@@ -75,6 +77,29 @@ namespace DeviceUpdaterTests
             Assert.False(region.IsVisible(1, 0));
             Assert.True(region.IsVisible(2, 0));
             Assert.True(region.IsVisible(3, 0));
+        }
+
+        [Fact]
+        public void DeviceVersionIsReadWithItsDotUnderACommaCulture()
+        {
+            Wizard.Reset();
+            Wizard.Device("Naga Epic");
+            var context = new appContextNagaEpic();
+            var raised = new List<eEvent>();
+            Wizard.Get<StateHandler>(context, "stateHandler").RaiseUpdaterEvent += (s, e) => raised.Add(e.Get());
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                typeof(global::DeviceUpdater.DeviceUpdater).GetMethod("CheckVersion", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(Wizard.Get<object>(context, "deviceUpdater"), null);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
+            }
+
+            Assert.Equal(1.02f, Common.updateInfo.GetDeviceFirmwareVersion());
+            Assert.Contains(eEvent.EVENT_VERSION_CHECK_FINISH, raised);
         }
 
         [Theory]

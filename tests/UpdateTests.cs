@@ -1,3 +1,5 @@
+using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using DeviceUpdater;
 using DeviceUpdater.DeviceDLL;
@@ -10,11 +12,18 @@ namespace DeviceUpdaterTests
     /// </summary>
     public class UpdateTests
     {
-        [Fact]
-        public void NagaEpicIsUpdatedFromHexAndVerifiedByChecksum()
+        [Theory]
+        [InlineData(null, 64)]
+        [InlineData("busy", 64)]
+        [InlineData(null, 48)]
+        public void NagaEpicIsUpdatedFromHexAndVerifiedByChecksum(string fault, int dataLines)
         {
+            // 48 of the 64 data lines end the firmware in the middle of its second page.
+            string[] lines = File.ReadAllLines(Wizard.Firmware("naga.hex"));
+            string file = Path.GetTempFileName();
+            File.WriteAllLines(file, lines.Take(dataLines).Concat(lines.Skip(64)));
             Wizard.Reset();
-            Wizard.Device("Naga Epic");
+            Wizard.Device("Naga Epic", fault: fault, firmware: file);
             var context = new appContextNagaEpic();
             bool ended = false;
             context.ThreadExit += (s, e) => ended = true;
@@ -27,6 +36,7 @@ namespace DeviceUpdaterTests
             Assert.IsType<frmDeviceUpdaterFinish>(Wizard.Click(context, "btnExit"));
             Wizard.Click(context, "Button1");
             Assert.True(ended);
+            File.Delete(file);
         }
 
         [Fact]
@@ -48,6 +58,7 @@ namespace DeviceUpdaterTests
         [InlineData("write", false, "Updating Firmware. . .Update Failed.")]
         [InlineData("verify", false, "Verifying Firmware. . .Update Failed.")]
         [InlineData("verify", true, "Verifying Firmware. . .Update Failed.")]
+        [InlineData("checksum", false, "Verifying Firmware. . .Update Failed.")]
         public void AFailedStepEndsInUpdateFailedWithFinish(string fault, bool readBack, string status)
         {
             Wizard.Reset();

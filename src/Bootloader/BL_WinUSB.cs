@@ -201,7 +201,8 @@ namespace DeviceUpdater.Bootloader
                     break;
 
                 case eEvent.EVENT_BOOTLOADER_SWITCH_START:
-                    // A new timer replaces any earlier one without stopping it.
+                    // A new timer replaces any earlier one, which is stopped first.
+                    timer?.Stop();
                     timer = new System.Timers.Timer();
                     timer.Elapsed += new ElapsedEventHandler(TimerEvent);
                     // set the time 20 second
@@ -508,9 +509,9 @@ namespace DeviceUpdater.Bootloader
             }
 
             uint uAddress;
-            // Last page start to erase, e.g. end 0x1FFF with a 0x200 page gives 0x1E00. The uint
-            // math wraps if the image is shorter than one page.
-            uint uTempAddressEnd = (m_uAddressEnd + 1) - m_uPageSize;
+            // Last page start to erase, e.g. end 0x1FFF with a 0x200 page gives 0x1E00, and end
+            // 0x12FF (a part page) gives 0x1200.
+            uint uTempAddressEnd = m_uAddressEnd - ((m_uAddressEnd - m_uAddressBegin) % m_uPageSize);
             float fPercent = 1.0f / (float)(m_uAddressEnd - m_uAddressBegin);
 
             stateHandler.DoEvent(eEvent.EVENT_ERASE_FLASH_START);
@@ -751,6 +752,7 @@ namespace DeviceUpdater.Bootloader
                             fResult = false;
                             break; // Failed at max tries and need to exit the loop.
                         }
+                        break; // An accepted request always leaves the retry loop.
                     }
                     else
                     {
@@ -762,8 +764,7 @@ namespace DeviceUpdater.Bootloader
                         System.Threading.Thread.Sleep(100);
                     }
 
-                    // The combined checks allow only a second attempt after a rejected request; an
-                    // accepted request always leaves the retry loop.
+                    // The combined checks allow only a second attempt after a rejected request.
                     if (iTry >= 2) // Signal nearing max tries
                     {
                         fResult = false;
@@ -843,7 +844,10 @@ namespace DeviceUpdater.Bootloader
             byte[] rbBuffer = new byte[WINUSB_DATA_SIZE];
             if (WinUSB_ControlOut(CONTROL_REQUEST, (ushort)mode, 0, 0, rbBuffer))
             {
-                WinUSB_ControlIn(CONTROL_REQUEST, 0, 0, 2, rbBuffer);
+                if (!WinUSB_ControlIn(CONTROL_REQUEST, 0, 0, 2, rbBuffer))
+                {
+                    return false;
+                }
                 *checksumMCU = rbBuffer[0] * 256 + rbBuffer[1];
                 return true;
             }

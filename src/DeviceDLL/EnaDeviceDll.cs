@@ -22,8 +22,8 @@ namespace DeviceUpdater.DeviceDll
         internal static extern bool COM_UpdateFirmware(ref ulong nActualBytes);
         [DllImport("EnaDeviceDll.dll", EntryPoint="ReadFirmware", CharSet=CharSet.Ansi)]
         internal static extern bool COM_ReadFirmware(ref ulong writtenData);
-        [DllImport("EnaDeviceDll.dll", EntryPoint="GetLastErrorMessage", CharSet=CharSet.Auto, SetLastError=true)]
-        internal static extern string COM_GetLastErrorMessage();
+        [DllImport("EnaDeviceDll.dll", EntryPoint="GetLastErrorMessage", CharSet=CharSet.Ansi, SetLastError=true)]
+        internal static extern System.IntPtr COM_GetLastErrorMessage();
         /// <summary>
         /// The device count is queried before connecting.
         /// </summary>
@@ -45,7 +45,7 @@ namespace DeviceUpdater.DeviceDll
 
         public string GetErrorMessage()
         {
-            return COM_GetLastErrorMessage();
+            return Marshal.PtrToStringAnsi(COM_GetLastErrorMessage());
         }
 
         /// <summary>
