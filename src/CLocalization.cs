@@ -132,7 +132,7 @@ namespace DeviceUpdater
                 // The path is appended to the field itself, so each further call would stack
                 // another product name onto the key; call this method once per instance.
                 registryKey_32 = registryKey_32 + productName + RegistryPath;
-                Logger.getInstance().writeLog("Win32: " + registryKey_32, 1);
+                Logger.getInstance().writeLog("Win32: " + registryKey_32, Logger.LOG_LEVEL.INFO);
                 // OpenSubKey returns null when the key is absent; if the Wow6432Node key is absent
                 // too, its GetValueNames call throws, which lands in the catch and selects English.
                 rk = Registry.LocalMachine.OpenSubKey(registryKey_32);
@@ -142,7 +142,7 @@ namespace DeviceUpdater
                 if (values.Length == 0)
                 {
                     registryKey_64 = registryKey_64 + productName + RegistryPath;
-                    Logger.getInstance().writeLog("Win64: " + registryKey_64, 1);
+                    Logger.getInstance().writeLog("Win64: " + registryKey_64, Logger.LOG_LEVEL.INFO);
                     rk?.Close();
                     rk = Registry.LocalMachine.OpenSubKey(registryKey_64);
                     values = rk.GetValueNames();
@@ -161,12 +161,12 @@ namespace DeviceUpdater
             }
             catch (Exception ex)
             {
-                Logger.getInstance().writeLog("Retrieve registry error: " + ex.ToString(), 2);
-                Logger.getInstance().writeLog("Setting to default resource (English)", 1);
+                Logger.getInstance().writeLog("Retrieve registry error: " + ex.ToString(), Logger.LOG_LEVEL.ERROR);
+                Logger.getInstance().writeLog("Setting to default resource (English)", Logger.LOG_LEVEL.INFO);
                 sData = CLocalization.LANGUAGE_DEFAULT;
             }
 
-            Logger.getInstance().writeLog("Language: " + sData, 1);
+            Logger.getInstance().writeLog("Language: " + sData, Logger.LOG_LEVEL.INFO);
 
             CLocalization.structLocale thisLocale = getLocaleInfo(sData);
             m_currentLocale = thisLocale;
@@ -185,7 +185,7 @@ namespace DeviceUpdater
             }
             catch (Exception e)
             {
-                Logger.getInstance().writeLog("Localization exception: " + e.ToString(), 2);
+                Logger.getInstance().writeLog("Localization exception: " + e.ToString(), Logger.LOG_LEVEL.ERROR);
                 return false;
             }
 

@@ -104,7 +104,7 @@ namespace DeviceUpdater
 
                             DoDeviceEvent(newvidPid, newvidPid.GetDevType());
 
-                            Logger.getInstance().writeLog(string.Format("DeviceListener:: VID: {0}, PID: {1}", vidPid.GetVID(), vidPid.GetPID()), (int)Logger.LOG_LEVEL.INFO);
+                            Logger.getInstance().writeLog(string.Format("DeviceListener:: VID: {0}, PID: {1}", vidPid.GetVID(), vidPid.GetPID()), Logger.LOG_LEVEL.INFO);
                         }
                     }
                     else
@@ -118,7 +118,7 @@ namespace DeviceUpdater
 
                             DoDeviceEvent(newvidPid, newvidPid.GetDevType());
 
-                            Logger.getInstance().writeLog(string.Format("DeviceListener:: VID: {0}, PID: {1}", vidPid.GetVID(), vidPid.GetPID()), (int)Logger.LOG_LEVEL.INFO);
+                            Logger.getInstance().writeLog(string.Format("DeviceListener:: VID: {0}, PID: {1}", vidPid.GetVID(), vidPid.GetPID()), Logger.LOG_LEVEL.INFO);
                         }
                     }
                 }

@@ -234,7 +234,7 @@ namespace DeviceUpdater
                     }
                     catch (Exception ex)
                     {
-                        Logger.getInstance().writeLog(ex.Message, 2);
+                        Logger.getInstance().writeLog(ex.Message, Logger.LOG_LEVEL.ERROR);
                     }
                     Logger.getInstance().writeLog(String.Format("Read version: {0}", currentVersion));
                     // The loop ends on any non-zero reading, even one that matches neither known

@@ -42,11 +42,6 @@ namespace DeviceUpdater
             writeLog(message, LOG_LEVEL.INFO);
         }
 
-        public void writeLog(string message, int level)
-        {
-            writeLog(message, (LOG_LEVEL)level);
-        }
-
         public void writeLog(string message, LOG_LEVEL level)
         {
             string line = string.Format("{0:yyyy-MM-dd HH:mm:ss.fff} [{1}] {2}", DateTime.Now, level, message);

@@ -93,7 +93,7 @@ namespace DeviceUpdater
             {
                 // An unknown product shows no window; the run only logs and falls through to
                 // release the mutex.
-                Logger.getInstance().writeLog ("Failed to initialize device! Please check whether selected product name is correct.", 2);
+                Logger.getInstance().writeLog ("Failed to initialize device! Please check whether selected product name is correct.", Logger.LOG_LEVEL.ERROR);
             }
 
             // Reached after Application.Run returns, so the mutex is held for the whole life of
@@ -142,7 +142,7 @@ namespace DeviceUpdater
             {
                 // Written in finally so the end marker is logged even if releasing or closing
                 // throws.
-                Logger.getInstance().writeLog("------------------ End ------------------", 0);
+                Logger.getInstance().writeLog("------------------ End ------------------", Logger.LOG_LEVEL.DEBUG);
             }
         }
     }

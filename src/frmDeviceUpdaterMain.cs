@@ -259,7 +259,7 @@ namespace DeviceUpdater
             // Start the Update
             stateHandler.DoEvent(eEvent.EVENT_UPDATE_BUTTON_CLICK);
 
-            Logger.getInstance().writeLog("ButtonUpdate() start", 1);
+            Logger.getInstance().writeLog("ButtonUpdate() start", Logger.LOG_LEVEL.INFO);
         }
 
         protected void ButtonNext_Click(object sender, System.EventArgs e)
@@ -519,7 +519,7 @@ namespace DeviceUpdater
                 ButtonClose_Show(true); // just in case they want to try again
 
                 Common.updateInfo.SetUpdateFinished(true);
-                Logger.getInstance().writeLog("Update Done", 1);
+                Logger.getInstance().writeLog("Update Done", Logger.LOG_LEVEL.INFO);
                 this.Refresh();
             }
             else
@@ -572,7 +572,7 @@ namespace DeviceUpdater
                 // still offers Next to move on to the other device.
                 if (Common.IsBundle == false || (Common.IsBundle == true && Common.IsSecondBundle == true && Common.UserClickedCancel == true))
                 {
-                    Logger.getInstance().writeLog("Cancelled @1st device.", 1);
+                    Logger.getInstance().writeLog("Cancelled @1st device.", Logger.LOG_LEVEL.INFO);
                     btnExit.Text = labelFinish.Text;
                 }
                 Common.UserClickedCancel = true;
@@ -608,7 +608,7 @@ namespace DeviceUpdater
             }
 
             Trace.WriteLine(stateHandler.GetState().ToString());
-            Logger.getInstance().writeLog(stateHandler.GetState().ToString(), 1);
+            Logger.getInstance().writeLog(stateHandler.GetState().ToString(), Logger.LOG_LEVEL.INFO);
             switch (stateHandler.GetState())
             {
                 case eState.STATE_WAITING_DEVICE:
@@ -641,7 +641,7 @@ namespace DeviceUpdater
                         lblUpdateStatus.Text = labelWaitingForDriver.Text; // "Loading Driver. . .";
                         lblDeviceInfo.Text = labelCheckingFirmwareVersion.Text; // "Check firmware version. . .";
                         Logger.getInstance().writeLog(
-                            string.Format("VID: {0}, PID: {1}", Common.updateInfo.GetBLVID(), Common.updateInfo.GetBLPID()), 1);
+                            string.Format("VID: {0}, PID: {1}", Common.updateInfo.GetBLVID(), Common.updateInfo.GetBLPID()), Logger.LOG_LEVEL.INFO);
                     }
                     break;
                 case eState.STATE_WAITING_BOOTLOADER:
@@ -731,7 +731,7 @@ namespace DeviceUpdater
 
                             lblUpdateStatus.Text = labelFailFirstTry.Text;// "First device update failed.";
 
-                            Logger.getInstance().writeLog("Waiting for device to be removed.", 1);
+                            Logger.getInstance().writeLog("Waiting for device to be removed.", Logger.LOG_LEVEL.INFO);
                         }
                         else
                         {
@@ -756,7 +756,7 @@ namespace DeviceUpdater
                                 Common.updateInfo.GetVID(),
                                 Common.updateInfo.GetPID(),
                                 Common.updateInfo.GetDeviceName()),
-                                1);
+                                Logger.LOG_LEVEL.INFO);
                         Application.DoEvents();
                     }
                     break;

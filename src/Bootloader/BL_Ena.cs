@@ -31,7 +31,7 @@ namespace DeviceUpdater.Bootloader
                         break;
                     }
 
-                    Logger.getInstance().writeLog("Connect failed! Retrying...", 2);
+                    Logger.getInstance().writeLog("Connect failed! Retrying...", Logger.LOG_LEVEL.ERROR);
                     System.Threading.Thread.Sleep(100);
                 }
             }
@@ -97,7 +97,7 @@ namespace DeviceUpdater.Bootloader
             }
             else
             {
-                Logger.getInstance().writeLog("Update failed: " + GetErrorMessage(), 2);
+                Logger.getInstance().writeLog("Update failed: " + GetErrorMessage(), Logger.LOG_LEVEL.ERROR);
                 stateHandler.DoEvent(eEvent.EVENT_UPDATE_FAIL);
             }
             return fResult;

@@ -107,7 +107,7 @@ namespace DeviceUpdater.Bootloader
                     }
                     else
                     {
-                        Logger.getInstance().writeLog("OpenBootloader failed! Retrying...", 2);
+                        Logger.getInstance().writeLog("OpenBootloader failed! Retrying...", Logger.LOG_LEVEL.ERROR);
                         System.Threading.Thread.Sleep(100);
                     }
                 }
@@ -124,7 +124,7 @@ namespace DeviceUpdater.Bootloader
 
         public void ReleaseHandle()
         {
-            Logger.getInstance().writeLog("Release handle...", 1);
+            Logger.getInstance().writeLog("Release handle...", Logger.LOG_LEVEL.INFO);
 
             Close();
             Free();
@@ -181,7 +181,7 @@ namespace DeviceUpdater.Bootloader
             }
             catch (Exception ex)
             {
-                Logger.getInstance().writeLog(ex.Message.ToString(), 2);
+                Logger.getInstance().writeLog(ex.Message.ToString(), Logger.LOG_LEVEL.ERROR);
             }
 
             return str;
@@ -248,7 +248,7 @@ namespace DeviceUpdater.Bootloader
         public bool SetDeviceToNormalMode()
         {
             bool fResult = false;
-            Logger.getInstance().writeLog("Setting device to normal mode...", 1);
+            Logger.getInstance().writeLog("Setting device to normal mode...", Logger.LOG_LEVEL.INFO);
 
             // Up to three attempts, each followed by a 500 ms wait; the loop stops after the first
             // success.
@@ -265,11 +265,11 @@ namespace DeviceUpdater.Bootloader
             if (fResult)
             {
                 Common.IsSemaphoreTimeout = false;
-                Logger.getInstance().writeLog("Device set to normal mode.", 1);
+                Logger.getInstance().writeLog("Device set to normal mode.", Logger.LOG_LEVEL.INFO);
             }
             else
             {
-                Logger.getInstance().writeLog("Device set to normal mode FAILED!", 2);
+                Logger.getInstance().writeLog("Device set to normal mode FAILED!", Logger.LOG_LEVEL.ERROR);
             }
             
             // UPDATE_FINISH is raised whether or not the device returned to normal mode.
@@ -515,7 +515,7 @@ namespace DeviceUpdater.Bootloader
             float fPercent = 1.0f / (float)(m_uAddressEnd - m_uAddressBegin);
 
             stateHandler.DoEvent(eEvent.EVENT_ERASE_FLASH_START);
-            Logger.getInstance().writeLog("EraseFlash: Erase flash starting...", 1);
+            Logger.getInstance().writeLog("EraseFlash: Erase flash starting...", Logger.LOG_LEVEL.INFO);
             for (uAddress = m_uAddressBegin; uAddress <= uTempAddressEnd; uAddress += m_uPageSize)
             {
                 // Addresses are cut to 16 bits for the control request.
@@ -592,12 +592,12 @@ namespace DeviceUpdater.Bootloader
                 //Erase updating bar to full
                 stateHandler.DoProgress(1.0f);
                 stateHandler.DoEvent(eEvent.EVENT_ERASE_FLASH_FINISH);
-                Logger.getInstance().writeLog("EraseFlash: Erase finished.", 1);
+                Logger.getInstance().writeLog("EraseFlash: Erase finished.", Logger.LOG_LEVEL.INFO);
                 return true;
             }
 
             stateHandler.DoEvent(eEvent.EVENT_ERASE_FLASH_FAIL);
-            Logger.getInstance().writeLog("EraseFlash: Erase failed!", 2);
+            Logger.getInstance().writeLog("EraseFlash: Erase failed!", Logger.LOG_LEVEL.ERROR);
             return false;
         }
 
@@ -745,7 +745,7 @@ namespace DeviceUpdater.Bootloader
                                 rbBuffer[0].ToString("X"),
                                 m_uDataPacketSize);
 
-                            Logger.getInstance().writeLog(strMessage, 2);
+                            Logger.getInstance().writeLog(strMessage, Logger.LOG_LEVEL.ERROR);
 
                             Trace.WriteLine(strMessage);
 
@@ -792,7 +792,7 @@ namespace DeviceUpdater.Bootloader
                 if (COMMAND_VERIFY == bCommand)
                 {
                     stateHandler.DoEvent(eEvent.EVENT_VERIFY_FIRMWARE_FINISH);
-                    Logger.getInstance().writeLog("ProgramFirmware: Verification completed", 1);
+                    Logger.getInstance().writeLog("ProgramFirmware: Verification completed", Logger.LOG_LEVEL.INFO);
 
                     // A passed verify sends the device back to normal mode and frees the handle
                     // here.
@@ -802,7 +802,7 @@ namespace DeviceUpdater.Bootloader
                 else
                 {
                     stateHandler.DoEvent(eEvent.EVENT_WRITE_FIRMWARE_FINISH);
-                    Logger.getInstance().writeLog("ProgramFirmware: Download completed", 1);
+                    Logger.getInstance().writeLog("ProgramFirmware: Download completed", Logger.LOG_LEVEL.INFO);
                 }
 
                 return true;
@@ -813,7 +813,7 @@ namespace DeviceUpdater.Bootloader
 
         private unsafe bool VerifyFirmwareProtocol2Pt0(Byte bCommand)
         {
-            Logger.getInstance().writeLog("Verifying Checksum...", 1);
+            Logger.getInstance().writeLog("Verifying Checksum...", Logger.LOG_LEVEL.INFO);
             int iChecksumMCU = 0;
             bool fResult = false;
             stateHandler.DoEvent(eEvent.EVENT_VERIFY_FIRMWARE_START);
@@ -825,7 +825,7 @@ namespace DeviceUpdater.Bootloader
             if (fResult && (iChecksumMCU == 0))
             {
                 stateHandler.DoProgress(10);
-                Logger.getInstance().writeLog("Verify Checksum successful.", 1);
+                Logger.getInstance().writeLog("Verify Checksum successful.", Logger.LOG_LEVEL.INFO);
                 stateHandler.DoEvent(eEvent.EVENT_VERIFY_FIRMWARE_FINISH);
                 RevertToNormalMode(ref fResult);
                 Free();
@@ -833,7 +833,7 @@ namespace DeviceUpdater.Bootloader
             }
             else
             {
-                Logger.getInstance().writeLog("Verify Checksum failed.", 2);
+                Logger.getInstance().writeLog("Verify Checksum failed.", Logger.LOG_LEVEL.ERROR);
                 stateHandler.DoEvent(eEvent.EVENT_VERIFY_FIRMWARE_FAIL);
                 return false;
             }
