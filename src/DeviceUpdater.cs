@@ -12,7 +12,7 @@ namespace DeviceUpdater
     {
         /// <summary>
         /// Caps the version-read attempts in CheckVersion at 100, about 99 seconds with the 1 s
-        /// waits. It is also used as a 100 ms sleep.
+        /// waits.
         /// </summary>
         private const int MAX_TRIES = 100;
         private DLL_Interface device;
@@ -370,7 +370,7 @@ namespace DeviceUpdater
                         float maxModifier = 1.0f;
                         float fpos = i * maxModifier;
                         stateHandler.DoProgress(fpos);
-                        System.Threading.Thread.Sleep(MAX_TRIES);
+                        System.Threading.Thread.Sleep(100);
                     }
 
                     stateHandler.DoEvent(eEvent.EVENT_UPDATE_FINISH);

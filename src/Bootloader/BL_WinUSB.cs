@@ -174,7 +174,7 @@ namespace DeviceUpdater.Bootloader
                 str = GetLastErrorMessage();
                 // A timeout text sets Common.IsSemaphoreTimeout, which Update reads to count a
                 // failed verify as confirmed.
-                if (str.ToUpper().Contains("TIMEOUT"))
+                if (str.ToUpper().Contains(Common.ERROR_TIMEOUT))
                 {
                     Common.IsSemaphoreTimeout = true;
                 }
@@ -297,7 +297,7 @@ namespace DeviceUpdater.Bootloader
                             if (Common.UseVerifyChecksum) {
                                 // Checksum verify returns the device to normal mode and frees the
                                 // handle itself on success.
-                                fResult = VerifyFirmwareProtocol2Pt0(0x87); // COMMAND_VERIFY = 0x87
+                                fResult = VerifyFirmwareProtocol2Pt0(COMMAND_VERIFY);
                             } else {
                                 fResult = ProgramFirmware(COMMAND_VERIFY);
                             }
@@ -545,11 +545,11 @@ namespace DeviceUpdater.Bootloader
                 // retries even if polling failed.
                 for (int j = 0; j < 3 && (!fResult); j++)
                 {
-                    System.Threading.Thread.Sleep(0);
+                    System.Threading.Thread.Sleep(Common.FIRMWARE_DELAY);
                     if (WinUSB_ControlOut(COMMAND_ERASE, uAddressBegin, uAddressEnd, 0, rgbBuffer))
                     {
 
-                        System.Threading.Thread.Sleep(0);
+                        System.Threading.Thread.Sleep(Common.FIRMWARE_DELAY);
                         for (int k = 0; k < 3 && (!fResult); k++)
                         {
                             rgbBuffer[0] = 255;
@@ -575,7 +575,7 @@ namespace DeviceUpdater.Bootloader
                         {
                             m_LastError = GetLastError();
                         }
-                        System.Threading.Thread.Sleep(0);
+                        System.Threading.Thread.Sleep(Common.FIRMWARE_DELAY);
                     }
                 }
 
@@ -709,10 +709,10 @@ namespace DeviceUpdater.Bootloader
                         break;
                     }
 
-                    System.Threading.Thread.Sleep(0);
+                    System.Threading.Thread.Sleep(Common.FIRMWARE_DELAY);
                     if (WinUSB_ControlOut(bCommand, (ushort)uAddress, (ushort)uTempAddressEnd, (ushort)uLength, rgbBuffer))
                     {
-                        System.Threading.Thread.Sleep(0);
+                        System.Threading.Thread.Sleep(Common.FIRMWARE_DELAY);
 
                         int j;
                         for (j = 0; j < 3; j++)
