@@ -100,7 +100,7 @@ namespace DeviceUpdater
         /// </summary>
         private UInt16 uDataPacketSize = 8;
         private UInt16 uPageSize = 512;
-        private float fProtocolVer = (float)2.5;
+        private float fProtocolVer = 2.5f;
 
         /// <summary>
         /// The order matters. The device has to exist before its IDs are read, Common.updateInfo
@@ -122,9 +122,9 @@ namespace DeviceUpdater
             strProduct = device.GetProductName();
             // The firmware file is still empty and the version is still 0 here; subclasses fill in
             // the versions later, in InitializeUI.
-            Common.updateInfo = new UpdateInfo(strVID, strPID, strBLVID, strBLPID, String.Empty, strProduct, (float)0, uDataPacketSize, uPageSize, false, false);
+            Common.updateInfo = new UpdateInfo(strVID, strPID, strBLVID, strBLPID, String.Empty, strProduct, 0f, uDataPacketSize, uPageSize, false, false);
             // The interface number from GetDeviceMI is passed where the version string goes.
-            SetDeviceAndFirmwareInfo(strVID, strPID, strBLVID, strBLPID, strMI, String.Empty, String.Empty, (float)0, fProtocolVer);
+            SetDeviceAndFirmwareInfo(strVID, strPID, strBLVID, strBLPID, strMI, String.Empty, String.Empty, 0f, fProtocolVer);
 
             InitializeBootloader(ref stateHandler, ref device);
             this.deviceUpdater = new DeviceUpdater(ref stateHandler, ref device, ref bootloader);

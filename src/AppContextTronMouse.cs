@@ -20,8 +20,8 @@ namespace DeviceUpdater
             Common.FailPopUpEnabled = true;
 
             this.PRODUCT_IMAGE = global::DeviceUpdater.Properties.Resources.Tron;
-            this.FIRMWARE_VERSION = (float)1.01;
-            this.FIRMWARE_VERSION_OLD = (float)1.00;
+            this.FIRMWARE_VERSION = 1.01f;
+            this.FIRMWARE_VERSION_OLD = 1.00f;
             // Called explicitly because the base constructor does not build the UI; the property
             // values above have to be set first.
             InitializeUI();
@@ -58,8 +58,8 @@ namespace DeviceUpdater
         {
             Theme theme;
             theme.Background = global::DeviceUpdater.Properties.Resources.TRON_background_noCloseButton;
-            theme.DefaultFont = new Font("Arial", (float)9);
-            theme.CustomFont = new Font("Terminator Two", (float)10);
+            theme.DefaultFont = new Font("Arial", 9f);
+            theme.CustomFont = new Font("Terminator Two", 10f);
             theme.ProductImage = global::DeviceUpdater.Properties.Resources.Tron;
             theme.UsbImage = global::DeviceUpdater.Properties.Resources.Tron_USB;
             theme.ButtonImage = global::DeviceUpdater.Properties.Resources.TRON_background_Buttons;

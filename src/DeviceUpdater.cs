@@ -264,7 +264,7 @@ namespace DeviceUpdater
                 if (0.0f != currentVersion && currentVersion >= thisVersion)
                 {
                     // Records whether the device has exactly this firmware or a newer one.
-                    Common.updateInfo.SetSameVersion((currentVersion == thisVersion) ? true : false);
+                    Common.updateInfo.SetSameVersion(currentVersion == thisVersion);
                     stateHandler.DoEvent(eEvent.EVENT_VERSION_CURRENT);
                 }
                 else

@@ -125,9 +125,8 @@ namespace DeviceUpdater
             Font = defaultFont;
             // Only direct children are visited. Button1 gets the default font here and is
             // overridden below.
-            foreach (var labelItem in Controls)
+            foreach (Control item in Controls)
             {
-                var item = (Control)labelItem;
                 if (item.Name == "labelHeader")
                 {
                     var f = new Font(defaultFont.FontFamily, 14f);

@@ -181,7 +181,7 @@ namespace DeviceUpdater.Bootloader
             }
             catch (Exception ex)
             {
-                Logger.getInstance().writeLog(ex.Message.ToString(), Logger.LOG_LEVEL.ERROR);
+                Logger.getInstance().writeLog(ex.Message, Logger.LOG_LEVEL.ERROR);
             }
 
             return str;
@@ -351,7 +351,7 @@ namespace DeviceUpdater.Bootloader
 
             uint uAddressOld, uAddressOffset, uAddressOffsetMSB, uAddressOffsetLSB, uAddressEndMSB, uAddressEndLSB;
             // Progress step per line, e.g. 200 lines gives 0.005.
-            float fPercent = 1.0f / (float)uNumLines;
+            float fPercent = 1.0f / uNumLines;
             m_strFormattedData = "";
             string newline1;
 
@@ -512,7 +512,7 @@ namespace DeviceUpdater.Bootloader
             // Last page start to erase, e.g. end 0x1FFF with a 0x200 page gives 0x1E00, and end
             // 0x12FF (a part page) gives 0x1200.
             uint uTempAddressEnd = m_uAddressEnd - ((m_uAddressEnd - m_uAddressBegin) % m_uPageSize);
-            float fPercent = 1.0f / (float)(m_uAddressEnd - m_uAddressBegin);
+            float fPercent = 1.0f / (m_uAddressEnd - m_uAddressBegin);
 
             stateHandler.DoEvent(eEvent.EVENT_ERASE_FLASH_START);
             Logger.getInstance().writeLog("EraseFlash: Erase flash starting...", Logger.LOG_LEVEL.INFO);
@@ -626,7 +626,7 @@ namespace DeviceUpdater.Bootloader
             ushort uAddressBegin = (ushort)m_uAddressBegin;
             ushort uAddressEnd = (ushort)m_uAddressEnd;
             // Progress step per address, taken over the 16-bit range.
-            float fPercent = 1.0f / (float)(uAddressEnd - 1 - uAddressBegin);
+            float fPercent = 1.0f / (uAddressEnd - 1 - uAddressBegin);
             string sCopy = string.Copy(m_strFormattedData);
 
             Byte[] rbBuffer = new byte[m_uDataPacketSize];
@@ -683,7 +683,7 @@ namespace DeviceUpdater.Bootloader
 
                 for (int i = 0; i < uLength; i++)
                 {
-                    string val = Mid(sData, (int)(i * 2) + 10, 2);
+                    string val = Mid(sData, i * 2 + 10, 2);
 
                     if ("" != val)
                     {

@@ -209,7 +209,7 @@ namespace DeviceUpdater.DeviceDLL
 
         public uint GetFWNumLines()
         {
-            return (uint)GetDeviceFWNumLines();
+            return GetDeviceFWNumLines();
         }
 
         public void GetFWContent()
