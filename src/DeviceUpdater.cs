@@ -365,11 +365,9 @@ namespace DeviceUpdater
                     {
                         if (stateHandler.GetState() == eState.STATE_FAILED)
                         {
-                            break; ;
+                            break;
                         }
-                        float maxModifier = 1.0f;
-                        float fpos = i * maxModifier;
-                        stateHandler.DoProgress(fpos);
+                        stateHandler.DoProgress(i);
                         System.Threading.Thread.Sleep(100);
                     }
 

@@ -39,9 +39,6 @@ namespace DeviceUpdater
             customProgressBar.BackColor = System.Drawing.Color.Transparent;
             customProgressBar.ProgressBarColor = System.Drawing.Color.Blue;
 
-            SizeF screenSize = Screen.PrimaryScreen.Bounds.Size;
-            int screenWidth = Screen.PrimaryScreen.Bounds.Width;
-            int screenHeight = Screen.PrimaryScreen.Bounds.Height;
             Size myResizedSize = BitmapToRegion.GetNewSize((int)graph.DpiX);
             graph.Dispose();
 
@@ -78,9 +75,6 @@ namespace DeviceUpdater
 
             ChangeTheme(theme);
 
-            SizeF screenSize = Screen.PrimaryScreen.Bounds.Size;
-            int screenWidth = Screen.PrimaryScreen.Bounds.Width;
-            int screenHeight = Screen.PrimaryScreen.Bounds.Height;
             Size myResizedSize = BitmapToRegion.GetNewSize((int)graph.DpiX);
             graph.Dispose();
 
@@ -430,17 +424,11 @@ namespace DeviceUpdater
             }
             else if (stateHandler.GetState() == eState.STATE_WAITING_DRIVER)
             {
-                eState state = stateHandler.GetState();
                 lblDeviceInfo.ForeColor = Color.White;
                 lblDeviceInfo1.ForeColor = Color.White;
                 if (Common.updateInfo.IsManualBL() == true)
                 {
                     lblDeviceInfo.Text = "Connect Ixtelin " + Common.updateInfo.GetProductName() + " in bootloader mode";
-                }
-                else
-                {
-                    float deviceFW = Common.updateInfo.GetDeviceFirmwareVersion();
-                    float firmwareFW = Common.updateInfo.GetFirmwareVersion();
                 }
 
                 lblUpdateStatus.Text = labelWaitingForBootloader.Text; // "Waiting for device bootloader. . .";

@@ -192,9 +192,6 @@ namespace DeviceUpdater
             formGraphics.Dispose();
             Bitmap newBackground = new Bitmap(this.BackgroundImage, newSize);
 
-            Rectangle workingRectangle = Screen.PrimaryScreen.Bounds;
-            Size formSize = new Size(workingRectangle.Width, Screen.PrimaryScreen.Bounds.Height);
-
             this.FormBorderStyle = FormBorderStyle.None;
 
             this.Width = newBackground.Width;
@@ -240,9 +237,6 @@ namespace DeviceUpdater
             Size newSize = BitmapToRegion.GetNewSize((int)formGraphics.DpiX);
             formGraphics.Dispose();
             Bitmap newBackground = new Bitmap(this.BackgroundImage, newSize);
-
-            Rectangle workingRectangle = Screen.PrimaryScreen.Bounds;
-            Size formSize = new Size(workingRectangle.Width, Screen.PrimaryScreen.Bounds.Height);
 
             this.FormBorderStyle = FormBorderStyle.None;
 

@@ -156,14 +156,12 @@ namespace DeviceUpdater.Bootloader
 
         private bool WinUSB_ControlIn(Byte bCommand, ushort uValue, ushort uIndex, ushort uLength, Byte[] rbBuffer)
         {
-            bool fResult = ControlIn(bCommand, uValue, uIndex, uLength, rbBuffer);
-            return fResult;
+            return ControlIn(bCommand, uValue, uIndex, uLength, rbBuffer);
         }
 
         private bool WinUSB_ControlOut(Byte bCommand, ushort uValue, ushort uIndex, ushort uLength, Byte[] rbBuffer)
         {
-            bool fResult = ControlOut(bCommand, uValue, uIndex, uLength, rbBuffer);
-            return fResult;
+            return ControlOut(bCommand, uValue, uIndex, uLength, rbBuffer);
         }
 
         private string GetLastError()
