@@ -168,25 +168,25 @@ namespace DeviceUpdater
         {
             private string strVID;
             private string strPID;
-            private bool fDevType;
+            private bool fPresent;
             public VidPid(string strVID, string strPID)
             {
                 this.strVID = strVID;
                 this.strPID = strPID;
-                this.fDevType = false;
+                this.fPresent = false;
             }
 
             /// <summary>
             /// The presence last seen by a device listener; == and Equals ignore it.
             /// </summary>
-            public bool GetDevType()
+            public bool IsPresent()
             {
-                return this.fDevType;
+                return this.fPresent;
             }
 
-            public void SetDevType(bool fDevType)
+            public void SetPresent(bool fPresent)
             {
-                this.fDevType = fDevType;
+                this.fPresent = fPresent;
             }
 
             public string GetVID()

@@ -94,15 +94,15 @@ namespace DeviceUpdater
                     newvidPid = new Common.VidPid(vidPid.GetVID(), vidPid.GetPID());
                     if (DevExist(vidPid.GetVID(), vidPid.GetPID()))
                     {
-                        // The DevType flag holds the last seen presence state, so an event fires
+                        // The presence flag holds the last seen state, so an event fires
                         // only on a change from absent to present.
-                        if (vidPid.GetDevType() == false)
+                        if (vidPid.IsPresent() == false)
                         {
                             deviceList.RemoveAt(i);
-                            newvidPid.SetDevType(true);
+                            newvidPid.SetPresent(true);
                             deviceList.Insert(i, newvidPid);
 
-                            DoDeviceEvent(newvidPid, newvidPid.GetDevType());
+                            DoDeviceEvent(newvidPid, newvidPid.IsPresent());
 
                             Logger.getInstance().writeLog(string.Format("DeviceListener:: VID: {0}, PID: {1}", vidPid.GetVID(), vidPid.GetPID()), Logger.LOG_LEVEL.INFO);
                         }
@@ -110,13 +110,13 @@ namespace DeviceUpdater
                     else
                     {
                         // This branch handles the change from present to absent.
-                        if (vidPid.GetDevType() == true)
+                        if (vidPid.IsPresent() == true)
                         {
                             deviceList.RemoveAt(i);
-                            newvidPid.SetDevType(false);
+                            newvidPid.SetPresent(false);
                             deviceList.Insert(i, newvidPid);
 
-                            DoDeviceEvent(newvidPid, newvidPid.GetDevType());
+                            DoDeviceEvent(newvidPid, newvidPid.IsPresent());
 
                             Logger.getInstance().writeLog(string.Format("DeviceListener:: VID: {0}, PID: {1}", vidPid.GetVID(), vidPid.GetPID()), Logger.LOG_LEVEL.INFO);
                         }

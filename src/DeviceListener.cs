@@ -35,7 +35,7 @@ namespace DeviceUpdater
             for (int i = 0; i < deviceList.Count; i++)
             {
                 Common.VidPid vidPid = deviceList[i];
-                vidPid.SetDevType(DeviceDetectThread.DevExist(vidPid.GetVID(), vidPid.GetPID()));
+                vidPid.SetPresent(DeviceDetectThread.DevExist(vidPid.GetVID(), vidPid.GetPID()));
                 deviceList[i] = vidPid;
             }
             fStarted = true;
@@ -58,9 +58,9 @@ namespace DeviceUpdater
             {
                 Common.VidPid vidPid = deviceList[i];
                 bool fPresent = DeviceDetectThread.DevExist(vidPid.GetVID(), vidPid.GetPID());
-                if (fPresent != vidPid.GetDevType())
+                if (fPresent != vidPid.IsPresent())
                 {
-                    vidPid.SetDevType(fPresent);
+                    vidPid.SetPresent(fPresent);
                     deviceList[i] = vidPid;
                     changes.Add(new DeviceListenerEvent(vidPid, fPresent));
                 }

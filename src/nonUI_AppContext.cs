@@ -241,12 +241,12 @@ namespace DeviceUpdater
                 if (DevExist("1532", strdevpidarray[i].ToUpper()))
                 {
                     
-                    vp.SetDevType(true);                    
+                    vp.SetPresent(true);                    
                     strPID = strdevpidarray[i];
                 }
                 else
                 {
-                    vp.SetDevType(false);
+                    vp.SetPresent(false);
                 }
                 devicedetect.AddDevice(vp);
             }
@@ -301,7 +301,7 @@ namespace DeviceUpdater
             stateHandler.RaiseUpdaterEvent += new EventHandler<UpdaterEvent>(HandleUpdaterEvent);
             // The bootloader entry is flagged by whether it is already attached. A device already
             // in bootloader mode is then seen as present from the start.
-            blVidPid.SetDevType(DevExist(blVidPid.GetVID(), blVidPid.GetPID()));
+            blVidPid.SetPresent(DevExist(blVidPid.GetVID(), blVidPid.GetPID()));
             devicedetect.AddDevice(blVidPid);
             deviceUpdater.SubscribeNoUIEvent(ref devicedetect);
             // Detection must be running before the state machine is kicked, because the following
