@@ -22,7 +22,7 @@ namespace DeviceUpdater
     class LED
     {
         public byte ledID;
-        public byte ledSate;
+        public byte ledState;
         public byte ledEffect;
         public byte ledBrightness;
         public byte[] blinkParam;
@@ -31,7 +31,7 @@ namespace DeviceUpdater
         {
             blinkParam = new byte[4];
             pulsateParam = new byte[20];
-            ledSate = 0x00;
+            ledState = 0x00;
             ledEffect = 0x00;
             ledBrightness = 0x00;
         }

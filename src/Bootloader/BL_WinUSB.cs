@@ -83,20 +83,20 @@ namespace DeviceUpdater.Bootloader
         {
             if (!m_fConnected)
             {
-            	Boolean m_Result = false;
+            	Boolean fResult = false;
                 // Up to three attempts 100 ms apart; once connected, later calls return at once
                 // without reopening.
                 for (int i = 0; i < 3; i++)
                 {
                     float fVersion = 0.0f;
 
-                    m_Result = OpenBootloader(Common.updateInfo.GetBLVID(),
+                    fResult = OpenBootloader(Common.updateInfo.GetBLVID(),
                         Common.updateInfo.GetBLPID(),
                         Common.updateInfo.GetVID(),
                         Common.updateInfo.GetPID(),
                         ref fVersion);
 
-                    if (m_Result)
+                    if (fResult)
                     {
                         m_fConnected = true;  
 
@@ -209,10 +209,10 @@ namespace DeviceUpdater.Bootloader
                     break;
 
                 case eEvent.EVENT_BOOTLOADER_DETECT:
-                    eState state1 = stateHandler.GetState();
+                    eState state = stateHandler.GetState();
                     // Device arrival only triggers a connect while waiting for the bootloader or
                     // the device.
-                    if (state1 == eState.STATE_WAITING_BOOTLOADER || state1 == eState.STATE_WAITING_DEVICE)
+                    if (state == eState.STATE_WAITING_BOOTLOADER || state == eState.STATE_WAITING_DEVICE)
                     {
                         Init();
                     }
@@ -351,7 +351,7 @@ namespace DeviceUpdater.Bootloader
             // Progress step per line, e.g. 200 lines gives 0.005.
             float fPercent = 1.0f / uNumLines;
             m_strFormattedData = "";
-            string newline1;
+            string sLine;
 
             stateHandler.DoEvent(eEvent.EVENT_PROCESS_DATA_START);
             
@@ -362,13 +362,13 @@ namespace DeviceUpdater.Bootloader
                     stateHandler.DoProgress((uLine * fPercent));
                 }
 
-                newline1 = device.GetFWLine(uLine);
-                if (newline1 == null)
+                sLine = device.GetFWLine(uLine);
+                if (sLine == null)
                 {
                     return false;
                 }
 
-                if ("" != newline1)
+                if ("" != sLine)
                 {
                     uint uTotalAddressBytes = 0;
                     int iNewlineChar = 0;
@@ -376,40 +376,40 @@ namespace DeviceUpdater.Bootloader
                     uint uAddress = 0;
 
                     // A trailing newline adds one to the characters cut from the end below.
-                    if ('\n' == newline1[newline1.Length - 1])
+                    if ('\n' == sLine[sLine.Length - 1])
                     {
                         iNewlineChar = 1;
                     }
 
                     // Motorola S1 record or Intel hex format record type 0
-                    if ('S' == newline1[0])
+                    if ('S' == sLine[0])
                     {
                         // Only S1 records carry data here; S0, S9 and other S types are skipped.
-                        if ('1' != newline1[1])
+                        if ('1' != sLine[1])
                         {
                             continue;
                         }
 
-                        uAddressOffsetMSB = (uint)Convert.ToInt32(Mid(newline1, 4, 2), 16);
-                        uAddressOffsetLSB = (uint)Convert.ToInt32(Mid(newline1, 6, 2), 16);
+                        uAddressOffsetMSB = (uint)Convert.ToInt32(Mid(sLine, 4, 2), 16);
+                        uAddressOffsetLSB = (uint)Convert.ToInt32(Mid(sLine, 6, 2), 16);
                         // Data starts after "S1", the count and the 4 address digits; the final 2
                         // checksum digits are cut.
-                        sBuffer = Mid(newline1, 8, newline1.Length - (10 + iNewlineChar));
+                        sBuffer = Mid(sLine, 8, sLine.Length - (10 + iNewlineChar));
                     }
-                    else if (':' == newline1[0])
+                    else if (':' == sLine[0])
                     {
                         // The record type in columns 7-8 must be 00 (data); other types are
                         // skipped.
-                        if ('0' != newline1[7] || '0' != newline1[8])
+                        if ('0' != sLine[7] || '0' != sLine[8])
                         {
                             continue;
                         }
 
-                        uAddressOffsetMSB = (uint)Convert.ToInt32(Mid(newline1, 3, 2), 16);
-                        uAddressOffsetLSB = (uint)Convert.ToInt32(Mid(newline1, 5, 2), 16);
+                        uAddressOffsetMSB = (uint)Convert.ToInt32(Mid(sLine, 3, 2), 16);
+                        uAddressOffsetLSB = (uint)Convert.ToInt32(Mid(sLine, 5, 2), 16);
                         // Data starts after ':', the count, the 4 address digits and the type; the
                         // 2 checksum digits are cut.
-                        sBuffer = Mid(newline1, 9, newline1.Length - (11 + iNewlineChar));
+                        sBuffer = Mid(sLine, 9, sLine.Length - (11 + iNewlineChar));
                     }
                     else
                     {
@@ -428,20 +428,20 @@ namespace DeviceUpdater.Bootloader
                         m_fAddressBeginSet = true;
                     }
                     
-                    uint m_uOffsetBytes = 0;
-                    string m_sText = "";
+                    uint uOffsetBytes = 0;
+                    string sText = "";
 
                     // Splits the data into packets of at most m_uDataPacketSize bytes. Each one is
                     // written as "LLAAAAEEEE" + data + space: length, start and end address in
                     // hex. E.g. 8 bytes at 0x1000 gives "0810000FF1007" followed by the data.
                     while (sBuffer.Length > 0)
                     {
-                        m_sText += Mid(sBuffer, 0, 2);
+                        sText += Mid(sBuffer, 0, 2);
                         sBuffer = Mid(sBuffer, 2, sBuffer.Length);
                         uTotalAddressBytes++;
-                        m_uOffsetBytes++;
+                        uOffsetBytes++;
 
-                        if (m_uOffsetBytes >= m_uDataPacketSize)
+                        if (uOffsetBytes >= m_uDataPacketSize)
                         {
                             /* write the record header */
                             uAddressOld = uAddress;
@@ -450,24 +450,24 @@ namespace DeviceUpdater.Bootloader
                             uAddressEndMSB = ((uTotalAddressBytes - 1) / 256);
                             uAddressEndLSB = ((uTotalAddressBytes - 1) % 256);
 
-                            m_strFormattedData += string.Format("{0:X2}", m_uOffsetBytes);
+                            m_strFormattedData += string.Format("{0:X2}", uOffsetBytes);
                             m_strFormattedData += string.Format("{0:X2}", uAddressOffsetMSB);
                             m_strFormattedData += string.Format("{0:X2}", uAddressOffsetLSB);
                             m_strFormattedData += string.Format("{0:X2}", uAddressEndMSB);
                             m_strFormattedData += string.Format("{0:X2}", uAddressEndLSB);
 
                             m_strFormattedData = m_strFormattedData.ToUpper();
-                            m_strFormattedData += m_sText + " ";
+                            m_strFormattedData += sText + " ";
                             uAddress = uTotalAddressBytes;
                             m_uAddressEnd = (uTotalAddressBytes - 1);
 
-                            m_uOffsetBytes = 0;
-                            m_sText = "";
+                            uOffsetBytes = 0;
+                            sText = "";
                         }
                     }                    
 
                     // Flushes the shorter last packet of the record.
-                    if (m_uOffsetBytes > 0)
+                    if (uOffsetBytes > 0)
                     {
                         /* write the record header */
                         uAddressOld = uAddress;
@@ -476,14 +476,14 @@ namespace DeviceUpdater.Bootloader
                         uAddressEndMSB = ((uTotalAddressBytes - 1) / 256);
                         uAddressEndLSB = ((uTotalAddressBytes - 1) % 256);
 
-                        m_strFormattedData += string.Format("{0:X2}", m_uOffsetBytes);
+                        m_strFormattedData += string.Format("{0:X2}", uOffsetBytes);
                         m_strFormattedData += string.Format("{0:X2}", uAddressOffsetMSB);
                         m_strFormattedData += string.Format("{0:X2}", uAddressOffsetLSB);
                         m_strFormattedData += string.Format("{0:X2}", uAddressEndMSB);
                         m_strFormattedData += string.Format("{0:X2}", uAddressEndLSB);
 
                         m_strFormattedData = m_strFormattedData.ToUpper();
-                        m_strFormattedData += m_sText + " ";
+                        m_strFormattedData += sText + " ";
                         uAddress = uTotalAddressBytes;
                         m_uAddressEnd = (uTotalAddressBytes - 1);
                     }

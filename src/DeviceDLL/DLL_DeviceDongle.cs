@@ -66,9 +66,9 @@ namespace DeviceUpdater.DeviceDLL
             // The string is copied before the native buffer is freed with FreeHGlobal, so the
             // native library must allocate it in a compatible way. A null pointer yields a null
             // string.
-            IntPtr unmagagedMemory = GetExtendedDeviceVersion();
-            string strExtendedVersion = Marshal.PtrToStringAnsi(unmagagedMemory);
-            Marshal.FreeHGlobal(unmagagedMemory);
+            IntPtr unmanagedMemory = GetExtendedDeviceVersion();
+            string strExtendedVersion = Marshal.PtrToStringAnsi(unmanagedMemory);
+            Marshal.FreeHGlobal(unmanagedMemory);
             return strExtendedVersion;
         }
 
