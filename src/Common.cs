@@ -39,7 +39,7 @@ namespace DeviceUpdater
                         proc.Kill();
                         Logger.getInstance().writeLog("Just killed the systray... tired, and now we're sleeping......2s", Logger.LOG_LEVEL.DEBUG);
                         // Waits 2000 ms after each kill before going on.
-                        Thread.Sleep(0x7d0);
+                        Thread.Sleep(2000);
                         Logger.getInstance().writeLog("Awake!", Logger.LOG_LEVEL.DEBUG);
                         WeKilledTheSysTray = true;
                     }
@@ -72,7 +72,7 @@ namespace DeviceUpdater
             {
                 if (iCount > 0)
                 {
-                    Thread.Sleep(0x3e8);
+                    Thread.Sleep(1000);
                 }
                 try
                 {
@@ -91,7 +91,7 @@ namespace DeviceUpdater
             while ((fCurrDevFirmwareVersion != updateInfo.GetOldFirmwareVersion()) && ((fCurrDevFirmwareVersion != updateInfo.GetFirmwareVersion()) && (iCount < 3)));
             if ((fCurrDevFirmwareVersion != updateInfo.GetOldFirmwareVersion()) && (fCurrDevFirmwareVersion != updateInfo.GetFirmwareVersion()))
             {
-                Thread.Sleep(0x7d0);
+                Thread.Sleep(2000);
             }
         }
 
